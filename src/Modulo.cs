@@ -123,8 +123,12 @@ namespace Dalrazo.Captura.Api.Repositorios.ProcesosDalrazo
                     aIdbono: out int? idBono,
                     aError: out string error
                 );
+                if (error != null)
+                {
+                    throw new DataException(error);
+                }
                 // Only the voucher identifier is returned from the delegate, and this method hands
-                // nothing back to its caller.
+                // nothing back to its caller; a failure throws.
                 return idBono;
             });
         }
