@@ -53,7 +53,7 @@ namespace Dalrazo.Captura.Api.Repositorios.ProcesosDalrazo
             // The transaction is read before the delegate runs, so the insert joins whatever
             // transaction the unit of work holds at that moment.
             IDbTransaction transaccion = unidadDeTrabajo.Transaccion;
-            (int? _idMat, string _error) = unidadDeTrabajo.Ejecuta(() =>
+            (idMat, error) = unidadDeTrabajo.Ejecuta(() =>
             {
                 CSINGPMAT_INSERTAR(
                     p_transaction: transaccion,
@@ -78,8 +78,6 @@ namespace Dalrazo.Captura.Api.Repositorios.ProcesosDalrazo
                 // assigned to the method's own out parameters from inside a lambda.
                 return (_idMat, _error);
             });
-            idMat = _idMat;
-            error = _error;
         }
 
         public void InsertarBono(Bono bono)
@@ -169,7 +167,7 @@ namespace Dalrazo.Captura.Api.Repositorios.ProcesosDalrazo
             // The transaction is read once here, before the delegate is built, so the procedure
             // call uses the transaction current at entry.
             IDbTransaction transaccion = unidadDeTrabajo.Transaccion;
-            (int? _idLote, string _error) = unidadDeTrabajo.Ejecuta(() =>
+            (idLote, error) = unidadDeTrabajo.Ejecuta(() =>
             {
                 // The procedure's aIdMat output is the lot's identifier and is handed back to the
                 // caller as idLote, not as a material identifier.
@@ -186,8 +184,6 @@ namespace Dalrazo.Captura.Api.Repositorios.ProcesosDalrazo
                 );
                 return (_idMat, _error);
             });
-            idLote = _idLote;
-            error = _error;
         }
     }
 }
