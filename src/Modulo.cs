@@ -179,10 +179,10 @@ namespace Dalrazo.Captura.Api.Repositorios.ProcesosDalrazo
                     p_gaubic_cod: loteMaterial.p_gaubic_cod,
                     p_c_uni1: loteMaterial.p_c_uni1,
                     p_c_uni2: loteMaterial.p_c_uni2,
-                    aIdMat: out int? _idMat,
+                    aIdMat: out int? _idLote,
                     aError: out string _error
                 );
-                return (_idMat, _error);
+                return (_idLote, _error);
             });
         }
     }
